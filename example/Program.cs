@@ -7,11 +7,17 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 
 // Objects start inactive, so Awake and OnEnable see the inspector values once they are activated.
-GameObject Inactive(string name, Transform parent = null)
+GameObject Inactive(string name)
 {
     var go = new GameObject(name);
     go.SetActive(false);
-    go.transform.parent = parent;
+    return go;
+}
+
+GameObject Child(string name, GameObject parent)
+{
+    var go = new GameObject(name);
+    go.transform.parent = parent.transform;
     return go;
 }
 
@@ -19,11 +25,7 @@ var bundle = Inactive("Bundlescene");
 bundle.AddComponent<Bundle_Scene>();
 (string name, Vector3 pos)[] markers = { ("left", new Vector3(6, 0, 0)), ("right", new Vector3(-6, 0, 0)), ("up", new Vector3(0, 0, -20)), ("down", new Vector3(0, 0, 20)) };
 foreach (var marker in markers)
-{
-    var markerObj = new GameObject(marker.name);
-    markerObj.transform.parent = bundle.transform;
-    markerObj.transform.localPosition = marker.pos;
-}
+    Child(marker.name, bundle).transform.localPosition = marker.pos;
 bundle.SetActive(true);
 
 var volumeObj = Inactive("GlobalVolume");
@@ -36,10 +38,7 @@ var player = Inactive("Player");
 player.transform.position = new Vector3(-2, 0, 0);
 var faces = new SkinnedMeshRenderer[3];
 for (int i = 0; i < faces.Length; i++)
-{
-    faces[i] = new GameObject("face_" + (i + 1)).AddComponent<SkinnedMeshRenderer>();
-    faces[i].transform.parent = player.transform;
-}
+    faces[i] = Child("face_" + (i + 1), player).AddComponent<SkinnedMeshRenderer>();
 var faceHandler = player.AddComponent<FaceAnimationHandler>();
 player.SetActive(true);
 
