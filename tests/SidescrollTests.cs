@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -232,6 +231,17 @@ public class SidescrollTests : SceneTest
         player.position = new Vector3(x + 0.01f - 1, 0, 0);
         Run(1);
         Assert.Equal(x + 0.01f, CameraPos.x, 4);
+    }
+
+    [Fact]
+    public void WithinMinDelta_TheCameraSitsOnItsSpotWithoutDamping()
+    {
+        Build(Vector3.zero, bounds: false);
+        Run(1);
+        scroll.minDelta = 5;
+        player.position = new Vector3(4, 0, 0);
+        Run(1);
+        Assert.Equal(3f, CameraPos.x, 4);
     }
 
     [Fact]
