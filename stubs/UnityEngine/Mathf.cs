@@ -21,20 +21,17 @@ namespace UnityEngine
         {
             smoothTime = Math.Max(0.0001f, smoothTime);
             float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            // Padé approximation of exp(-x).
-            float decay = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float maxChange = maxSpeed * smoothTime;
-            float change = Math.Clamp(current - target, -maxChange, maxChange);
-            float goal = target;
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * decay;
-            float output = target + (change + temp) * decay;
-            if (goal - current > 0f == output > goal)
+            // Seen from a goal at most maxSpeed * smoothTime away, so the speed stays bounded.
+            float maxOffset = maxSpeed * smoothTime;
+            float offset = Math.Clamp(current - target, -maxOffset, maxOffset);
+            float decay = (float)Math.Exp(-omega * deltaTime);
+            float drift = (currentVelocity + omega * offset) * deltaTime;
+            float output = current - offset + (offset + drift) * decay;
+            currentVelocity = (currentVelocity - omega * drift) * decay;
+            if ((current - target) * (output - target) < 0f)
             {
-                output = goal;
-                currentVelocity = deltaTime > 0f ? (output - goal) / deltaTime : 0f;
+                currentVelocity = 0f;
+                return target;
             }
             return output;
         }
