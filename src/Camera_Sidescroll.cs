@@ -201,16 +201,15 @@ public class Camera_Sidescroll : MonoBehaviour
     protected void OnDisable()
     {
         // Walks the list backwards so RemoveAt does not skip the next entry. Null, own and
-        // inactive cameras are dropped. Every remaining camera has its settings copied onto
-        // CurCamera, so after the loop the model camera holds the settings of the last surviving
-        // entry.
+        // inactive cameras are dropped. Only the most recent remaining camera, which is the first
+        // survivor met and so the last in the list, has its settings copied onto CurCamera.
         for (int i = sceneCams.Count - 1; i >= 0; i--)
         {
             if (sceneCams[i] == null || sceneCams[i] == thisCamera || !sceneCams[i].gameObject.activeSelf)
             {
                 sceneCams.RemoveAt(i);
             }
-            else
+            else if (i == sceneCams.Count - 1)
             {
                 CopyCameraData(sceneCams[i], CurCamera);
             }

@@ -113,8 +113,7 @@ public class PickDataHolder : ScriptableObject
         uiXCount = reader.ReadInt32();
         uiYCount = reader.ReadInt32();
         bool IsNonNull = false;
-        // -1 leaves m_arrPickInfo as it was and does not clear it. Any other negative count throws
-        // when the array is created.
+        // -1 stands for a null array. Any other negative count throws when the array is created.
         int nCount = reader.ReadInt32();
         if (nCount != -1)
         {
@@ -130,12 +129,19 @@ public class PickDataHolder : ScriptableObject
                 }
             }
         }
+        else
+        {
+            m_arrPickInfo = null;
+        }
         IsNonNull = reader.ReadBoolean();
         if (IsNonNull)
         {
-            // A false flag leaves the existing renderSet in place instead of setting it to null.
             renderSet = new SelfRenderSet();
             renderSet.Deserialize(reader);
+        }
+        else
+        {
+            renderSet = null;
         }
         return true;
     }

@@ -63,8 +63,8 @@ public class PickDataHolderTemp : ScriptableObject
     }
 
     /// <summary>
-    /// Must mirror Serialize. A count of -1 keeps the existing array, and a false flag keeps the
-    /// existing renderSet.
+    /// Must mirror Serialize. A count of -1 reads back a null array, and a false flag a null
+    /// renderSet.
     /// </summary>
     public bool Deserialize(BinaryReader reader)
     {
@@ -89,11 +89,19 @@ public class PickDataHolderTemp : ScriptableObject
                 }
             }
         }
+        else
+        {
+            m_arrPickInfo = null;
+        }
         IsNonNull = reader.ReadBoolean();
         if (IsNonNull)
         {
             renderSet = new SelfRenderSet();
             renderSet.Deserialize(reader);
+        }
+        else
+        {
+            renderSet = null;
         }
         return true;
     }

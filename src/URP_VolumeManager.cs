@@ -19,8 +19,13 @@ public class URP_VolumeManager : MonoBehaviour
 
     private void Awake()
     {
-        // The last instance to wake wins. Earlier instances survive the load but are no longer
-        // referenced here.
+        // The first instance persists across loads; a copy woken by loading its scene again is
+        // destroyed, so only one global volume stays.
+        if (instance != null && instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         instance = this;
         DontDestroyOnLoad(gameObject);
     }

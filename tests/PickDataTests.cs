@@ -79,22 +79,19 @@ public class PickDataTests : IDisposable
     }
 
     [Fact]
-    public void NullArrayAndMissingRenderSet_KeepTheReadersValues()
+    public void NullArrayAndMissingRenderSet_ReadBackAsNull()
     {
         Write(w => new PickDataHolder().Serialize(w));
-        var kept = new PickInfo[2];
-        var keptSet = RedLinearFog();
-        var loaded = new PickDataHolder { m_arrPickInfo = kept, renderSet = keptSet };
+        var loaded = new PickDataHolder { m_arrPickInfo = new PickInfo[2], renderSet = RedLinearFog() };
         Read(r => loaded.Deserialize(r));
-        Assert.Same(kept, loaded.m_arrPickInfo);
-        Assert.Same(keptSet, loaded.renderSet);
+        Assert.Null(loaded.m_arrPickInfo);
+        Assert.Null(loaded.renderSet);
 
         Write(w => new PickDataHolderTemp().Serialize(w));
-        var keptTemp = new PickInfoTemp[1];
-        var loadedTemp = new PickDataHolderTemp { m_arrPickInfo = keptTemp, renderSet = keptSet };
+        var loadedTemp = new PickDataHolderTemp { m_arrPickInfo = new PickInfoTemp[1], renderSet = RedLinearFog() };
         Read(r => loadedTemp.Deserialize(r));
-        Assert.Same(keptTemp, loadedTemp.m_arrPickInfo);
-        Assert.Same(keptSet, loadedTemp.renderSet);
+        Assert.Null(loadedTemp.m_arrPickInfo);
+        Assert.Null(loadedTemp.renderSet);
     }
 
     [Fact]

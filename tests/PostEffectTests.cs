@@ -76,6 +76,11 @@ public class PostEffectTests : SceneTest
 
         custom.enabled = false;
         Assert.False(dof.active || data.renderPostProcessing || data.requiresDepthTexture);
+
+        var first = manager;
+        GlobalVolume();
+        Assert.Same(first, URP_VolumeManager.instance);
+        Assert.True(manager == null);
         custom.SendMessage("OnDrawGizmosSelected");
     }
 

@@ -165,6 +165,9 @@ public class SidescrollTests : SceneTest
         var second = ScrollCamera<Camera_Sidescroll>(player, s => s.GetComponent<Camera>().fieldOfView = 70);
         Assert.Equal(70f, model.fieldOfView);
         Assert.Contains(second.GetComponent<Camera>(), Camera_Sidescroll.sceneCams);
+        var third = ScrollCamera<Camera_Sidescroll>(player, s => s.GetComponent<Camera>().fieldOfView = 55);
+        third.gameObject.SetActive(false);
+        Assert.Equal(70f, model.fieldOfView);
 
         second.gameObject.SetActive(false);
         Assert.DoesNotContain(second.GetComponent<Camera>(), Camera_Sidescroll.sceneCams);
