@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 12 and 13: FaceAnimationHandler and DrawClearDepthMesh.</summary>
+/// <summary>FaceAnimationHandler and DrawClearDepthMesh.</summary>
 public class FaceAndDepthMeshTests : SceneTest
 {
     const int CharacterLayer = 5;

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 14 and 15: the pick data files, written and read back through a file.</summary>
+/// <summary>The pick data files, written and read back through a file.</summary>
 public class PickDataTests : IDisposable
 {
     readonly string file = Path.Combine(Path.GetTempPath(), "pickdata-" + Guid.NewGuid() + ".bytes");

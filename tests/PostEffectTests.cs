@@ -5,7 +5,7 @@ using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using Xunit;
 
-/// <summary>Jobs 10 and 11: CameraCustomDOF with URP_VolumeManager, and PlanarReflect.</summary>
+/// <summary>CameraCustomDOF with URP_VolumeManager, and PlanarReflect.</summary>
 public class PostEffectTests : SceneTest
 {
     class Bloom : VolumeComponent { }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 9: Camera_SidescrollRotate with CameraMoveCity3D.</summary>
+/// <summary>Camera_SidescrollRotate with CameraMoveCity3D.</summary>
 public class RotateTests : SceneTest
 {
     Transform target;

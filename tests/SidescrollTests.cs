@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 8: the side-scroll camera, as Camera_Sidescroll joins CameraMove, Bundle_Scene and TweenPingPong.</summary>
+/// <summary>The side-scroll camera, as Camera_Sidescroll joins CameraMove, Bundle_Scene and TweenPingPong.</summary>
 public class SidescrollTests : SceneTest
 {
     Transform player;
