@@ -47,7 +47,7 @@ public class URP_VolumeManager : MonoBehaviour
             // Misses are not cached, so a component absent from the profile is looked up again on
             // every call.
             if (comp != null)
-                globalComps[name] = comp as VolumeComponent;
+                globalComps[name] = comp;
             return comp;
         }
     }
