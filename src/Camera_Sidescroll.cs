@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Rendering.Universal;
 
 /// <summary>
 /// Runs in edit mode too, so Awake, OnEnable and LateUpdate also fire in the editor and move the
@@ -143,16 +144,16 @@ public class Camera_Sidescroll : MonoBehaviour
     }
 
     private Camera thisCamera;
-    private UnityEngine.Rendering.Universal.UniversalAdditionalCameraData m_CameraData;
+    private UniversalAdditionalCameraData m_CameraData;
 
-    public UnityEngine.Rendering.Universal.UniversalAdditionalCameraData CameraData
+    public UniversalAdditionalCameraData CameraData
     {
         get
         {
             // Cached on first use. If CurCamera is null at that point, the extension call gets a
             // null camera.
             if (m_CameraData == null)
-                m_CameraData = UnityEngine.Rendering.Universal.CameraExtensions.GetUniversalAdditionalCameraData(CurCamera);
+                m_CameraData = CurCamera.GetUniversalAdditionalCameraData();
             return m_CameraData;
         }
     }
