@@ -5,28 +5,28 @@ public class DrawClearDepthMesh : MonoBehaviour
 {
     private void Start()
     {
-        this.m_MeshRenderer = base.GetComponent<MeshRenderer>();
-        if (this.m_MeshRenderer != null)
+        m_MeshRenderer = GetComponent<MeshRenderer>();
+        if (m_MeshRenderer != null)
         {
             // Only renderers that exist at Start are registered. A null entry is added only if the
             // component is missing.
-            DrawClearDepthMesh.meshRenderers.Add(this.m_MeshRenderer);
+            meshRenderers.Add(m_MeshRenderer);
         }
 
     }
 
     private void OnDestroy()
     {
-        DrawClearDepthMesh.meshRenderers.Remove(this.m_MeshRenderer);
+        meshRenderers.Remove(m_MeshRenderer);
     }
 
     public static void OnSwitchMeshRenderers(bool isEnable)
     {
-        for (int i = 0; i < DrawClearDepthMesh.meshRenderers.Count; i++)
+        for (int i = 0; i < meshRenderers.Count; i++)
         {
-            if (DrawClearDepthMesh.meshRenderers[i] != null)
+            if (meshRenderers[i] != null)
             {
-                DrawClearDepthMesh.meshRenderers[i].enabled = isEnable;
+                meshRenderers[i].enabled = isEnable;
             }
         }
     }
