@@ -148,8 +148,8 @@ public class CameraCustomDOF : MonoBehaviour
 
             // 上设范围各轴宽度  
             // 相机垂直视角衰减（0.5）（360度内衰减180度）（该值与WireFrame部分的0.5用于检视器展示效果）  
-            // 0.017453292 π值衰减（角度制还原成弧度制）  
-            var fov = postCamera.fieldOfView / 2 * 0.017453292f;
+            // Mathf.Deg2Rad（角度制还原成弧度制）  
+            var fov = postCamera.fieldOfView / 2 * Mathf.Deg2Rad;
 
             // 相机垂直视角  
             // 上设距离的垂直高宽  

@@ -6,6 +6,8 @@ namespace UnityEngine
 {
     public static class Mathf
     {
+        public const float Deg2Rad = (float)(Math.PI / 180.0);
+
         /// <summary>1 for zero and above, -1 below, as in Unity.</summary>
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Abs(float f) { return Math.Abs(f); }

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public struct Quaternion
     {
-        const float Deg2Rad = (float)(Math.PI / 180.0);
-
         public float x;
         public float y;
         public float z;
@@ -25,7 +23,7 @@ namespace UnityEngine
 
         static Quaternion AngleAxis(float degrees, Vector3 axis)
         {
-            float half = degrees * Deg2Rad / 2;
+            float half = degrees * Mathf.Deg2Rad / 2;
             float s = (float)Math.Sin(half);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
@@ -93,7 +91,7 @@ namespace UnityEngine
 
         static float Degrees360(double radians)
         {
-            float degrees = (float)(radians / Deg2Rad) % 360f;
+            float degrees = (float)(radians / Mathf.Deg2Rad) % 360f;
             return degrees < 0 ? degrees + 360f : degrees;
         }
 
